@@ -34,9 +34,7 @@ namespace Launcher_Update_L2
                     }
 
                     double time = timeEnd - timeStart;
-                    // Integer division by 1024 truncates before dividing by time: 5000 bytes over
-                    // 1.25 gives 4 / 1.25 = 3.2.
-                    velocity = (float)(bytesCount / 1024 / time);
+                    velocity = (float)(bytesCount / 1024.0 / time);
 
                     bytesReceive.Clear();
                     timeStart = WebController.ConvertToUnix(DateTime.UtcNow);

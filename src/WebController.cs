@@ -16,7 +16,7 @@ namespace Launcher_Update_L2
         /// Request HTML DOCUMENT
         /// </summary>
         public static string htmldocument;
-        static string link_htmldocument = "https://www.gameportal.example/launcher/showNews";
+        static string link_htmldocument = Environment.GetEnvironmentVariable("LAUNCHER_NEWS_URL") ?? "https://www.gameportal.example/launcher/showNews";
         public static bool htmldocument_set = false;
         public void gethtmldocument()
         {
@@ -51,7 +51,7 @@ namespace Launcher_Update_L2
             updateType = type;
             informationChecked = true;
         }
-        public static string linkUpdate = "http://launcher.gameportal.example/";
+        public static string linkUpdate = Environment.GetEnvironmentVariable("LAUNCHER_UPDATE_URL") ?? "http://launcher.gameportal.example/";
 
         public ArrayList filesDownload = new ArrayList();
         public long totalDownload = 0;
