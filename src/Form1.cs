@@ -17,6 +17,7 @@ namespace Launcher_Update_L2
         private WebClient client = new WebClient();
 
         // Escrito pelas threads de atualização; o timer1 mostra na janela.
+        private const string notReached = "Servidor de atualização não encontrado.";
         private volatile string status = "Conectando ao servidor...";
         internal volatile bool running = true;
 
@@ -39,7 +40,7 @@ namespace Launcher_Update_L2
             WC.getMenu();
             if (WebController.getOptions == "null")
             {
-                finish("Servidor de atualização não encontrado.");
+                finish(notReached);
                 return;
             }
             WebController.optionsCache = WebController.getOptions.Split(new string[] { "{=}" }, StringSplitOptions.None);
@@ -63,7 +64,7 @@ namespace Launcher_Update_L2
 
             if (WebController.theInformationFiles == "null")
             {
-                finish("Servidor de atualização não encontrado.");
+                finish(notReached);
                 return;
             }
             WC.checkingFiles();

@@ -31,9 +31,10 @@ namespace Launcher_Update_L2.Tests
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
-            foreach (string file in Directory.GetFiles(Path.Combine(root, "stubs", "files"), "*", SearchOption.AllDirectories))
+            string samples = Path.Combine(root, "stubs", "files");
+            foreach (string file in Directory.GetFiles(samples, "*", SearchOption.AllDirectories))
             {
-                string copy = Served + file.Substring(Path.Combine(root, "stubs", "files").Length);
+                string copy = Served + file.Substring(samples.Length);
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
