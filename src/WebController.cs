@@ -78,17 +78,14 @@ namespace Launcher_Update_L2
 
             try
             {
-                HttpWebResponse WebResp = (HttpWebResponse)WebReq.GetResponse();
-                Stream Answer = WebResp.GetResponseStream();
-                StreamReader _Answer = new StreamReader(Answer);
+                using (HttpWebResponse WebResp = (HttpWebResponse)WebReq.GetResponse())
+                using (Stream Answer = WebResp.GetResponseStream())
+                using (StreamReader _Answer = new StreamReader(Answer))
+                {
+                    string responeContent = _Answer.ReadToEnd();
 
-                string responeContent = _Answer.ReadToEnd();
-
-                _Answer.Close();
-                Answer.Close();
-                WebResp.Close();
-
-                return responeContent;
+                    return responeContent;
+                }
             }
             catch (Exception e)
             {
@@ -202,7 +199,7 @@ namespace Launcher_Update_L2
 
         public void checkingFiles()
         {
-            string[] documents = theInformationFiles.Split(new string[] {"{==}"}, StringSplitOptions.None);
+            string[] documents = theInformationFiles.Split(new string[] {"{==}"}, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string doc in documents)
             {

@@ -177,6 +177,13 @@ namespace Launcher_Update_L2.Tests
             Assert.Equal(new[] { "size.txt", "system/date.ini", "new/file.txt" }, WC.filesDownload.Cast<FileInformation>().Select(file => file.name));
             Assert.Equal(11, WC.totalDownload);
             Assert.True(WC.checkingFinish);
+
+            // An empty list (no files under system/ on the server): nothing to fetch.
+            WC = new WebController();
+            WebController.theInformationFiles = "";
+            WC.checkingFiles();
+            Assert.Empty(WC.filesDownload);
+            Assert.True(WC.checkingFinish);
         }
     }
 }
