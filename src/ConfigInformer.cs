@@ -19,13 +19,13 @@ namespace Launcher_Update_L2
             {
                 if (File.Exists(cacheData) == true)
                 {
-                    StreamReader gameClientCount = new StreamReader(cacheData);
+                    StreamReader cacheReader = new StreamReader(cacheData);
 
-                    string dataOptions = gameClientCount.ReadToEnd();
+                    string dataOptions = cacheReader.ReadToEnd();
                     string[] dataOptionsSplit = dataOptions.Split(new string[] { "{====}" }, StringSplitOptions.None);
-                    gameClientCount.Close();
+                    cacheReader.Close();
 
-                    return dataOptionsSplit[0].ToString();
+                    return dataOptionsSplit[0];
                 }
 
                 return "null";
@@ -40,13 +40,13 @@ namespace Launcher_Update_L2
         {
             get
             {
-                StreamReader gameClientCount = new StreamReader(cacheData);
+                StreamReader cacheReader = new StreamReader(cacheData);
 
-                string dataOptions = gameClientCount.ReadToEnd();
+                string dataOptions = cacheReader.ReadToEnd();
                 string[] dataOptionsSplit = dataOptions.Split(new string[] {"{====}"}, StringSplitOptions.None);
-                gameClientCount.Close();
+                cacheReader.Close();
 
-                return dataOptionsSplit[1].ToString();
+                return dataOptionsSplit[1];
             }
         }
 
@@ -60,10 +60,10 @@ namespace Launcher_Update_L2
             
             if (File.Exists(cacheData) == true)
             {
-                StreamReader gameClientCount = new StreamReader(cacheData);
+                StreamReader cacheReader = new StreamReader(cacheData);
 
-                string dataOptionsRead = gameClientCount.ReadToEnd();
-                gameClientCount.Close();
+                string dataOptionsRead = cacheReader.ReadToEnd();
+                cacheReader.Close();
 
                 // Read before the delete so the old file information can be carried over.
                 dataOptions = dataOptionsRead.Split(new string[] { "{====}" }, StringSplitOptions.None);
@@ -71,7 +71,7 @@ namespace Launcher_Update_L2
                 File.Delete(cacheData);
             }
             
-            StreamWriter gameClientCountWrite = File.CreateText(cacheData);
+            StreamWriter cacheWriter = File.CreateText(cacheData);
 
             string dataString = "";
 
@@ -84,8 +84,8 @@ namespace Launcher_Update_L2
             else
                 dataString = WebController.optionsCache[3] + "{====}" + dataOptions[1];
 
-            gameClientCountWrite.Write(dataString);
-            gameClientCountWrite.Close();
+            cacheWriter.Write(dataString);
+            cacheWriter.Close();
         }
     }
 }
