@@ -80,11 +80,9 @@ namespace Launcher_Update_L2
             {
                 using (HttpWebResponse WebResp = (HttpWebResponse)WebReq.GetResponse())
                 using (Stream Answer = WebResp.GetResponseStream())
-                using (StreamReader _Answer = new StreamReader(Answer))
+                using (StreamReader AnswerReader = new StreamReader(Answer))
                 {
-                    string responeContent = _Answer.ReadToEnd();
-
-                    return responeContent;
+                    return AnswerReader.ReadToEnd();
                 }
             }
             catch (Exception e)
@@ -248,7 +246,7 @@ namespace Launcher_Update_L2
                             if(force_update)
                             {
                                 //Verifica se o arquivo está atualizado
-                                System.DateTime fileDateTime = File.GetCreationTimeUtc(args[0]);
+                                DateTime fileDateTime = File.GetCreationTimeUtc(args[0]);
                                 long fileTamanho = new FileInfo(args[0]).Length;
                                 if ((Convert.ToInt64(args[1]) != fileTamanho) || (Convert.ToInt64(args[2]) != ConvertToUnix(fileDateTime)))
                                 {
